@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+/// <summary>
+/// Persistent object that loads the Menu scene when pauseAction fires.
+/// </summary>
+public class Exiter : MonoBehaviour
+{
+    public InputAction pauseAction;
+
+    public static Exiter instance { get; private set; }
+
+    void OnExit(InputAction.CallbackContext context)
+    {
+        SceneFader.Instance.LoadScene("Menu");
+    }
+
+    void OnEnable()
+    {
+        pauseAction.Enable();
+        // Subscribed on each enable with no matching unsubscribe.
+        pauseAction.performed += OnExit;
+    }
+
+    void Start()
+    {
+        // The first instance persists across scenes and later copies destroy themselves.
+        if (instance != null && instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+}
