@@ -40,10 +40,10 @@ namespace UnityEngine
             return original is Component c ? (T)(Object)copy.components[source.components.IndexOf(c)] : (T)(Object)copy;
         }
 
-        /// <summary>Takes effect at the end of the frame; from now on the object gets no messages.</summary>
+        /// <summary>Removes a GameObject at the end of the frame; from now on it gets no messages.</summary>
         public static void Destroy(Object obj)
         {
-            var go = obj as GameObject ?? (obj as Component).gameObject;
+            var go = (GameObject)obj;
             if (go && !go.doomed)
             {
                 go.Doom();
@@ -51,7 +51,7 @@ namespace UnityEngine
             }
         }
 
-        public static void DontDestroyOnLoad(Object target) => (target as GameObject ?? (target as Component).gameObject).kept = true;
+        public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
 
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Component =>
             Engine.objects.SelectMany(go => go.components.OfType<T>()).ToArray();
