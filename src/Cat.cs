@@ -92,7 +92,9 @@ public class Cat : MonoBehaviour
             // keep extending the grace period.
             if (isGrounded) { 
                 // Se cae el OverlapCircle por primera vez, registra el tiempo exacto de la caida
-                lastUnGrounded = Time.time;
+                // A jump's rise is no fall: it opens no coyote window for a second jump.
+                if (rb.linearVelocityY <= 0f)
+                    lastUnGrounded = Time.time;
                 isGrounded = false;
             }
 

@@ -19,6 +19,7 @@ public class DialogTrigger : MonoBehaviour
     private SpriteRenderer sr;
     private DialogController dialog; // There should be only one DialogController on the map
     private bool isDestroying = false;
+    private bool opened = false;
 
     int catCounter = 0;
 
@@ -86,7 +87,10 @@ public class DialogTrigger : MonoBehaviour
 
         // Slows the cat only when the text actually opened, not when another hint is showing.
         if(dialog.ShowText(message))
+        {
+            opened = true;
             cat.temporalSlowdown();
+        }
     
     }
 
@@ -101,9 +105,12 @@ public class DialogTrigger : MonoBehaviour
 
         catCounter--;
 
-        if(catCounter > 0)
+        // Only the hint whose text opened hides it, so leaving one that never opened keeps the
+        // other hint's text, and this hint.
+        if(catCounter > 0 || !opened)
             return;
 
+        opened = false;
         dialog.HideText();
     
         if(destroyOnExit)

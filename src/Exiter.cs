@@ -18,8 +18,13 @@ public class Exiter : MonoBehaviour
     void OnEnable()
     {
         pauseAction.Enable();
-        // Subscribed on each enable with no matching unsubscribe.
         pauseAction.performed += OnExit;
+    }
+
+    void OnDisable()
+    {
+        pauseAction.performed -= OnExit;
+        pauseAction.Disable();
     }
 
     void Start()

@@ -78,6 +78,8 @@ namespace UnityEngine.InputSystem
                 live.Add(this);
         }
 
+        public void Disable() => live.Remove(this);
+
         /// <summary>Stand-in's own, for the host: a key press (a binding such as
         /// "&lt;Keyboard&gt;/escape") that every enabled action bound to it performs.</summary>
         public static void Press(string binding)

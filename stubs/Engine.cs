@@ -101,6 +101,8 @@ namespace UnityEngine
             foreach (var child in go.transform.children.ToList())
                 Kill(child.gameObject);
             go.transform.parent?.children.Remove(go.transform);
+            foreach (var behaviour in go.components.OfType<MonoBehaviour>())
+                Send(behaviour, "OnDisable");
             go.destroyed = true;
             foreach (var component in go.components)
                 component.destroyed = true;
@@ -152,10 +154,11 @@ namespace UnityEngine
         }
 
         /// <summary>Message methods are found by name, private ones too; a destroyed object, or one
-        /// about to be, gets none. What a script throws is logged, and the game goes on.</summary>
+        /// about to be, gets none but its OnDisable. What a script throws is logged, and the game
+        /// goes on.</summary>
         internal static void Send(MonoBehaviour behaviour, string name, object argument = null)
         {
-            if (!behaviour || behaviour.gameObject.doomed)
+            if (!behaviour || behaviour.gameObject.doomed && name != "OnDisable")
                 return;
             var type = behaviour.GetType();
             if (!methods.TryGetValue((type, name), out var method))

@@ -100,11 +100,14 @@ public class JobTests : IDisposable
     [Fact]
     public void JumpFromTheGroundThenFlies()
     {
-        Do("play", "wait 1.5", "jump", "wait 0.1");
-        Assert.True(Animated("jumping") && Cat.y > 0.9f);
-        Do("wait 0.3");
+        Do("play", "wait 1.5", "jump", "wait 0.02");
+        Assert.True(Animated("jumping") && Cat.y > 0.5f);
+        // A second press just after the feet leave the ground gives no second jump.
+        Do("wait 0.08", "jump", "wait 0.3");
         Assert.True(Animated("flying") && !Animated("jumping"));
-        Do("wait 0.3", "jump", "wait 1.2");
+        Do("wait 0.3");
+        Assert.InRange(Cat.y, 2.8f, 3);
+        Do("jump", "wait 1.2");
         Assert.Equal(0.4, Cat.y, 0.01);
         Assert.False(Animated("flying"));
     }
