@@ -102,7 +102,7 @@ namespace UnityEngine
                 Kill(child.gameObject);
             go.transform.parent?.children.Remove(go.transform);
             foreach (var behaviour in go.components.OfType<MonoBehaviour>())
-                Send(behaviour, "OnDisable");
+                Call(behaviour, "OnDisable");
             go.destroyed = true;
             foreach (var component in go.components)
                 component.destroyed = true;
@@ -154,12 +154,16 @@ namespace UnityEngine
         }
 
         /// <summary>Message methods are found by name, private ones too; a destroyed object, or one
-        /// about to be, gets none but its OnDisable. What a script throws is logged, and the game
-        /// goes on.</summary>
+        /// about to be, gets none. What a script throws is logged, and the game goes on.</summary>
         internal static void Send(MonoBehaviour behaviour, string name, object argument = null)
         {
-            if (!behaviour || behaviour.gameObject.doomed && name != "OnDisable")
-                return;
+            if (behaviour && !behaviour.gameObject.doomed)
+                Call(behaviour, name, argument);
+        }
+
+        // Unguarded: Kill calls it for the OnDisable of an object that is about to go.
+        static void Call(MonoBehaviour behaviour, string name, object argument = null)
+        {
             var type = behaviour.GetType();
             if (!methods.TryGetValue((type, name), out var method))
                 methods[(type, name)] = method = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
