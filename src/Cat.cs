@@ -147,12 +147,12 @@ public class Cat : MonoBehaviour
 
     private void GoToCheckoint()
     {
-        var levels = FindObjectsByType<Checkpoint>(FindObjectsSortMode.None);
+        var checkpoints = FindObjectsByType<Checkpoint>(FindObjectsSortMode.None);
 
-        foreach(var level in levels)
+        foreach(var checkpoint in checkpoints)
         {
-            if(this.checkpointID == level.ID)
-                transform.position = level.transform.position;
+            if(this.checkpointID == checkpoint.ID)
+                transform.position = checkpoint.transform.position;
         }
     }
 
