@@ -38,8 +38,8 @@ public class SaveManager : MonoBehaviour
     {
         string json = JsonUtility.ToJson(data);
         // Base64 only hides the JSON from casual editing; anyone can decode it.
-        string encryptedJson = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
-        File.WriteAllText(savePath, encryptedJson);
+        string encodedJson = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
+        File.WriteAllText(savePath, encodedJson);
         Debug.Log("Game Saved!");
     }
 
@@ -47,9 +47,9 @@ public class SaveManager : MonoBehaviour
     {
         if (File.Exists(savePath))
         {
-            string encryptedJson = File.ReadAllText(savePath);
+            string encodedJson = File.ReadAllText(savePath);
             // A file that isn't valid Base64 makes FromBase64String throw here.
-            string json = Encoding.UTF8.GetString(Convert.FromBase64String(encryptedJson));
+            string json = Encoding.UTF8.GetString(Convert.FromBase64String(encodedJson));
             data = JsonUtility.FromJson<SaveData>(json);
         }
         else
