@@ -18,7 +18,7 @@ public class AspectRatioController : MonoBehaviour
     private void AdjustCamera()
     {
         // Calculate the screen's aspect ratio
-        float screenAspect = (float)Screen.width / (float)Screen.height;
+        float screenAspect = (float)Screen.width / Screen.height;
 
         // Calculate the scale factor
         float scale = screenAspect / targetAspect;
